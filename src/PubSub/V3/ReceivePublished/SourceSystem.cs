@@ -1,0 +1,7 @@
+namespace Framework.PubSub.V3.ReceivePublished
+{
+    public enum SourceSystem
+    {
+        PCM
+    }
+}
