@@ -29,7 +29,7 @@ public class ClientTests : IDisposable
         Directory.Delete(root, true);
     }
 
-    internal static void CreateQueue(string address)
+    static void CreateQueue(string address)
     {
         Directory.CreateDirectory(NetMsmqBinding.QueueFolder(new Uri(address)));
     }
@@ -117,6 +117,24 @@ public class ClientTests : IDisposable
             SetProduct("Test");
         }
         Assert.Equal(new[] { "ISubscribe/Subscribe " + other }, ReadQueue(other));
+    }
+
+    [Fact]
+    public void Host_delivers_a_published_event_to_the_matching_subscribers_only()
+    {
+        CreateQueue(ServiceHost);
+        var client = new PubSubServiceClient();
+        var guid = Guid.NewGuid();
+        client.Subscribe(SourceSystem.PCM, "Created", guid, new Uri("http://localhost/matching"));
+        client.Subscribe(SourceSystem.PCM, "Created", Guid.NewGuid(), new Uri("http://localhost/other"));
+        client.Subscribe(SourceSystem.PCM, "Created", Guid.Empty, Callback);
+        client.Unsubscribe(SourceSystem.PCM, "Created", Guid.Empty, Callback);
+        client.Publish(SourceSystem.PCM, "Tests", "Created", guid, new Dictionary<string, string> { { "id", "1" }, { "name", "a" } });
+        var output = new StringWriter();
+        Console.SetOut(output);
+        new PubSubService().Receive(new Uri(ServiceHost));
+        Assert.EndsWith(string.Format("Publish PCM Tests Created {0} id=1 name=a\n  to http://localhost/matching\n", guid), output.ToString());
+        Assert.Empty(ReadQueue(ServiceHost));
     }
 
     static void SetProduct(string product)
